@@ -448,7 +448,7 @@ namespace MyNet
             String ident = String.Format("{0}", vv.nViewId);
             if (m_pClient != null)
             {
-                NetView pView = m_pClient.CreateView(ident, (uint)vv.nCapacity);
+                NetView pView = m_pClient.CreateView(ident, (int)vv.nCapacity);
                 if (pView != null)
                 {
                     // 取出数据
@@ -467,7 +467,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnCreateView(ident, (uint)vv.nCapacity, (uint)vv.nCount);
+            m_pGameMsgHandler.OnCreateView(ident, (int)vv.nCapacity, (int)vv.nCount);
 
             return true;
         }
@@ -526,7 +526,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnViewProperty(ident, (uint)vv.nCount);
+            m_pGameMsgHandler.OnViewProperty(ident, (int)vv.nCount);
 
             return true;
         }
@@ -564,7 +564,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnViewAdd(ident, objident, (uint)vv.nCount);
+            m_pGameMsgHandler.OnViewAdd(ident, objident, (int)vv.nCount);
             return true;
         }
 
@@ -755,7 +755,7 @@ namespace MyNet
                 return false;
             }
 
-            m_pGameMsgHandler.OnLoginSucceed((uint)vv.nRoles);
+            m_pGameMsgHandler.OnLoginSucceed((int)vv.nRoles);
 
             return true;
         }
@@ -923,7 +923,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnAddObject(ident, (uint)vv.nCount);
+            m_pGameMsgHandler.OnAddObject(ident, (int)vv.nCount);
 
             return true;
         }
@@ -997,7 +997,7 @@ namespace MyNet
                     }
                 }
 
-                m_pGameMsgHandler.OnRecordAddRow(ident, name, (uint)vv.nRow, (uint)vv.nRows);
+                m_pGameMsgHandler.OnRecordAddRow(ident, name, (int)vv.nRow, (int)vv.nRows);
             }
             return true;
         }
@@ -1025,7 +1025,7 @@ namespace MyNet
                     }
                 }
 
-                m_pGameMsgHandler.OnRecordBeforeRemoveRow(ident, name, (uint)vv.nRow);
+                m_pGameMsgHandler.OnRecordBeforeRemoveRow(ident, name, (int)vv.nRow);
                 if (pObj != null)
                 {
                     NetRecord pRec = pObj.GetRecordList().Get(name);
@@ -1044,7 +1044,7 @@ namespace MyNet
                         Core.TraceLog(name);
                     }
                 }
-                m_pGameMsgHandler.OnRecordRemoveRow(ident, name, (uint)vv.nRow);
+                m_pGameMsgHandler.OnRecordRemoveRow(ident, name, (int)vv.nRow);
             }
             return true;
         }
@@ -1092,7 +1092,7 @@ namespace MyNet
                     }
                 }
 
-                m_pGameMsgHandler.OnRecordGrid(ident, name, (uint)vv.nCount);
+                m_pGameMsgHandler.OnRecordGrid(ident, name, (int)vv.nCount);
             }
             return true;
         }
@@ -1230,7 +1230,7 @@ namespace MyNet
                     Core.TraceLog("GameReceiver::ServerAllDest no scene");
                 }
             }
-            m_pGameMsgHandler.OnAllDestination((uint)vv.nCount);
+            m_pGameMsgHandler.OnAllDestination((int)vv.nCount);
             return true;
         }
 
@@ -1262,7 +1262,7 @@ namespace MyNet
                     Core.TraceLog("GameReceiver::ServerSceneProperty no scene");
                 }
             }
-            m_pGameMsgHandler.OnSceneProperty((uint)vv.nCount);
+            m_pGameMsgHandler.OnSceneProperty((int)vv.nCount);
             return true;
         }
 
@@ -1295,7 +1295,7 @@ namespace MyNet
                         Core.TraceLog("GameReceiver::ServerObjectProperty property error");
                     }
                 }
-                m_pGameMsgHandler.OnObjectProperty(ident, (uint)vv.nCount);
+                m_pGameMsgHandler.OnObjectProperty(ident, (int)vv.nCount);
             }
             else
             {
@@ -1321,7 +1321,7 @@ namespace MyNet
                         Core.TraceLog("GameReceiver::ServerObjectProperty no object");
                     }
                 }
-                m_pGameMsgHandler.OnViewObjProperty(ident, itemident, (uint)vv.nCount);
+                m_pGameMsgHandler.OnViewObjProperty(ident, itemident, (int)vv.nCount);
             }
             return true;
         }
@@ -1478,7 +1478,7 @@ namespace MyNet
                         Core.TraceLog("GameReceiver::ServerAddObject no scene");
                     }
                 }
-                m_pGameMsgHandler.OnAddObject(ident, (uint)obj_count);
+                m_pGameMsgHandler.OnAddObject(ident, (int)obj_count);
             }
 
             return true;
@@ -1547,7 +1547,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnEntryScene(ident, (uint)vv.nCount);
+            m_pGameMsgHandler.OnEntryScene(ident, (int)vv.nCount);
 
             return true;
         }

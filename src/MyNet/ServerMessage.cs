@@ -401,6 +401,17 @@ namespace MyNet
         public UInt16 nCount;		    /**< 附加元素个数 */
     }
 
+    // 添加多个对象
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    struct server_msg_add_more_object_t
+    {
+        byte nMsgType;
+        /// <summary>
+        /// The objects counted here follow the 3-byte header, each with its own properties.
+        /// </summary>
+        public UInt16 nCount;
+    }
+
     // 移除多个对象
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     struct server_msg_remove_more_object_t
@@ -497,6 +508,22 @@ namespace MyNet
         public Int32 nResult;		/**< 终止原因 */
     }
 
+    // 错误码
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    struct server_msg_error_code_t
+    {
+        byte nMsgType;		/**< 消息类型 (SERVER_MSG_ERROR_CODE) */
+        public Int32 nResult;		/**< 错误码 */
+    }
+
+    // 创建帐号结果
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    struct server_msg_account_add_t
+    {
+        byte nMsgType;		/**< 消息类型 (SERVER_MSG_ACCOUNT_CREATE) */
+        public Int32 nResult;		/**< 结果 */
+    }
+
     // 连接终止
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     struct server_msg_unlink_t
@@ -591,6 +618,14 @@ namespace MyNet
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 141)]
         public Byte[] strContent;   //语言内容utf-8编码
+    }
+
+    // 发送语言结果
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    struct send_msg_yiyan_t
+    {
+        byte nMsgType; // (SERVER_SEND_YIYAN_SUC)
+        public Int32 nResult;
     }
 
     #endregion

@@ -339,6 +339,22 @@ namespace MyNet
 		public byte[] yiyan9;
 	};
 
+    [StructLayout(LayoutKind.Sequential,  Pack = 1)]
+    struct outer_object_t
+    {
+        public int nIdent;
+        public int nSerial;
+    };
+
+    [StructLayout(LayoutKind.Sequential,  Pack = 1)]
+    struct outer_posi_t
+    {
+        public float X;
+        public float Y;
+        public float Z;
+        public float Orient;
+    };
+
     /// <summary>
     /// Nine 4-byte fields, 36 bytes with no padding.
     /// </summary>
