@@ -302,6 +302,12 @@ public class SocketClient : IEntity
             }
             int nRecv = sock.EndReceive(result);
 
+            // 0 bytes: the server closed the link. Leaving CONNECTED stops the ReadSocket chain.
+            if (nRecv == 0)
+            {
+                m_nState = WORK_STATE_ENUM.FAILED;
+            }
+
             // 对包进行处理
             for (int i = 0; i < nRecv; ++i)
             {

@@ -279,7 +279,7 @@ namespace MyNet
             uint solt_len = len - (uint)Marshal.SizeOf(vv);
             byte[] solt = new byte[solt_len];
             Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
-            m_pGameMsgHandler.OnFromGmcc(vv.nId, System.Text.Encoding.UTF8.GetString(vv.wsName), System.Text.Encoding.UTF8.GetString(solt));
+            m_pGameMsgHandler.OnFromGmcc(vv.nId, GetFixedString(vv.wsName), System.Text.Encoding.UTF8.GetString(solt));
             return true;
         }
 
@@ -662,10 +662,10 @@ namespace MyNet
                 return false;
             }
 
-            m_pGameMsgHandler.OnGetYiyanSuc((int)BitConverter.ToUInt32(vv.ID, 0), System.Text.Encoding.UTF8.GetString(vv.yiyan0)
-                , System.Text.Encoding.UTF8.GetString(vv.yiyan1), System.Text.Encoding.UTF8.GetString(vv.yiyan2), System.Text.Encoding.UTF8.GetString(vv.yiyan3)
-                , System.Text.Encoding.UTF8.GetString(vv.yiyan4), System.Text.Encoding.UTF8.GetString(vv.yiyan5), System.Text.Encoding.UTF8.GetString(vv.yiyan6)
-                , System.Text.Encoding.UTF8.GetString(vv.yiyan7), System.Text.Encoding.UTF8.GetString(vv.yiyan8), System.Text.Encoding.UTF8.GetString(vv.yiyan9));
+            m_pGameMsgHandler.OnGetYiyanSuc((int)BitConverter.ToUInt32(vv.ID, 0), GetFixedString(vv.yiyan0)
+                , GetFixedString(vv.yiyan1), GetFixedString(vv.yiyan2), GetFixedString(vv.yiyan3)
+                , GetFixedString(vv.yiyan4), GetFixedString(vv.yiyan5), GetFixedString(vv.yiyan6)
+                , GetFixedString(vv.yiyan7), GetFixedString(vv.yiyan8), GetFixedString(vv.yiyan9));
             return true;
         }
 
@@ -697,6 +697,7 @@ namespace MyNet
             byte[] solt = new byte[solt_len];
             Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
             LoadFactory ar = new LoadFactory(solt, solt_len);
+            m_Roles.Clear();
             try
             {
                 for (int i = 0; i < vv.nRoles; ++i)
@@ -926,6 +927,13 @@ namespace MyNet
             m_pGameMsgHandler.OnAddObject(ident, (int)vv.nCount);
 
             return true;
+        }
+
+        // A fixed-size text field is decoded up to its first zero byte.
+        private static String GetFixedString(byte[] buf)
+        {
+            int len = Array.IndexOf(buf, (byte)0);
+            return System.Text.Encoding.UTF8.GetString(buf, 0, len < 0 ? buf.Length : len);
         }
 
         private static bool HasStringAt(byte[] pdata, uint index, uint limit)
@@ -1194,7 +1202,7 @@ namespace MyNet
         bool ServerAllDest(byte[] pdata, uint len)
         {
             server_msg_all_dest_t vv = (server_msg_all_dest_t)MemTool.BytesToStuct(pdata, 0, typeof(server_msg_all_dest_t));
-            if ((int)len != Marshal.SizeOf(vv))
+            if ((int)len != Marshal.SizeOf(vv) + vv.nCount * Marshal.SizeOf(typeof(outer_object_dest_t)))
             {
                 Core.TraceLog("GameReceiver::ServerAllDest size error");
                 return false;

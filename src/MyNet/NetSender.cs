@@ -121,7 +121,18 @@ namespace MyNet
 
         public bool LoginVerify(ref byte[] account, ref byte[] pswd, ref byte[] verify)
         {
-            return true;
+            client_msg_login_t msg = new client_msg_login_t();
+            msg.nMsgType    = (byte)CLIENT_MESSAGE_ENUM.CLIENT_LOGIN;
+            msg.nVersion    = 768;
+            msg.strVerify   = new byte[16];
+            // A code longer than 16 bytes makes CopyTo throw.
+            verify.CopyTo(msg.strVerify, 0);
+
+            byte[] buffer = new byte[512];
+            byte[] pMsgBuffer = MemTool.StructToBytes(msg);
+            pMsgBuffer.CopyTo(buffer, 0);
+
+            return send_login(m_pGameSock, buffer, (uint)pMsgBuffer.Length, account, pswd, new byte[0]);
         }
 
         public bool LoginByString(ref byte[] account, ref byte[] login_string)
