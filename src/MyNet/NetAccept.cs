@@ -336,6 +336,7 @@ namespace MyNet
                 {
                     return false;
                 }
+                obj.SetLinkIdent("");
             }
             m_pGameMsgHandler.OnUnLink(ident);
             return true;
