@@ -193,11 +193,13 @@ public class SocketClient : IEntity
             // true.
             IPEndPoint localEP = new IPEndPoint(IPAddress.Parse(addr), port);
 
+            // Set before BeginConnect, whose callback may already have set the outcome when it
+            // returns.
+            m_nState = WORK_STATE_ENUM.CONNECTING;
             IAsyncResult connectResult = m_Socket.BeginConnect(
                 localEP,
                 new AsyncCallback(ConnectCallback),
                 this);
-            m_nState = WORK_STATE_ENUM.CONNECTING;
         }
         catch (Exception ex)
         {
