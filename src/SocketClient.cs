@@ -250,10 +250,12 @@ public class SocketClient : IEntity
 
     public bool Disconnect()
     {
+        // The state leaves CONNECTED before the close, so the receive that the close ends does
+        // not re-arm on the closed socket.
+        m_nState = WORK_STATE_ENUM.UNKNOW;
         if (m_Socket != null)
             m_Socket.Close();
         m_pRecvBuf.Clear();
-        m_nState = WORK_STATE_ENUM.UNKNOW;
 
         return true;
     }
