@@ -353,22 +353,28 @@ public class NetRuleTests
     [Fact]
     public void NetAccept_RefusesShortMessages()
     {
+        // A server of the test's own, to send frames that the stand-in never builds.
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
         using (Net net = new Net(false))
         {
-            // As SocketClient hands them on: in a buffer longer than the message.
-            NetAccept accept = net.Sock.GetGameReceiver();
-            byte[] buf = new byte[64];
-            foreach (SERVER_MESSAGE_ENUM type in new[] { SERVER_MESSAGE_ENUM.SERVER_LOCATION, SERVER_MESSAGE_ENUM.SERVER_QUEUE, SERVER_MESSAGE_ENUM.SERVER_LINK_TO })
+            net.Sock.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            using (Socket server = listener.AcceptSocket())
             {
-                buf[0] = (byte)type;
-                Assert.False(accept.ProcessMessage(ref buf, 5));
+                net.Wait("OnConnect True");
+                server.Send(new byte[]
+                {
+                    (byte)SERVER_MESSAGE_ENUM.SERVER_LOCATION, 1, 0, 0, 0, 0xEE, 0xEE,
+                    (byte)SERVER_MESSAGE_ENUM.SERVER_QUEUE, 1, 0xEE, 0xEE,
+                    (byte)SERVER_MESSAGE_ENUM.SERVER_ALL_DEST, 1, 0, 0xEE, 0xEE,     // one item announced, none sent
+                    (byte)SERVER_MESSAGE_ENUM.SERVER_QUEUE, 2, 0, 0, 0, 15, 0, 0, 0, 0xEE, 0xEE,
+                });
+                Assert.Equal("OnQueue 2 15", net.Wait("OnQueue"));
+                Assert.Equal(0, net.Calls.Count("OnLocation") + net.Calls.Count("OnAllDestination"));
+                Assert.Equal(1, net.Calls.Count("OnQueue"));
             }
-            // All destinations that announce one item and carry only the header.
-            buf[0] = (byte)SERVER_MESSAGE_ENUM.SERVER_ALL_DEST;
-            buf[1] = 1;
-            Assert.False(accept.ProcessMessage(ref buf, 3));
-            Assert.Null(net.Calls.Take("On"));
         }
+        listener.Stop();
     }
 
     [Fact]
