@@ -179,9 +179,9 @@ public class GameServer
                 new Thread(() => Serve(s)) { IsBackground = true }.Start();
             }
         }
-        catch (SocketException)
+        catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException || ex is InvalidOperationException)
         {
-            // Stop closed the listener.
+            // Stop closed the listener, before or during AcceptSocket.
         }
     }
 
