@@ -155,13 +155,18 @@ public class EntFactory
     }
 
     /// <summary>
-    /// Only the index is used and the serial is not compared. An id whose slot was reused returns
-    /// the new occupant, and an index past the table throws.
+    /// An id whose slot was reused has another serial and returns null. An index past the table
+    /// throws.
     /// </summary>
     public IEntity Get(GAMEID id)
     {
         int index = id.GetIdent();
-        return m_Entities[index];
+        IEntity pEntity = m_Entities[index];
+        if (pEntity != null && pEntity.GetID().GetSerial() != id.GetSerial())
+        {
+            return null;
+        }
+        return pEntity;
     }
     public void Delete(IEntity pEntity)
     {

@@ -117,6 +117,10 @@ public class CoreTests
         Assert.Equal(failed_slot, a.GetID().GetIdent());
         Assert.Equal(old.GetIdent(), b.GetID().GetIdent());
         Assert.NotEqual(old.GetSerial(), b.GetID().GetSerial());
+        // The old id no longer reaches the slot's new entity.
+        Assert.Null(core.GetEntity(old));
+        Assert.False(core.DeleteEntity(old));
+        Assert.False(b.bShut);
         Assert.Equal(3u, core.GetAllEntity(new MarsList()));
     }
 
