@@ -342,7 +342,7 @@ public class IniReader
         string buffer = GetData(section, key);
         if (buffer != null)
         {
-            return (float)float.Parse(buffer);
+            return (float)float.Parse(buffer, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         return def;
@@ -424,7 +424,7 @@ public class IniReader
         {
             string buffer = InLine.StrGetString(p + pItem.nValuePos);
 
-            return float.Parse(buffer);
+            return float.Parse(buffer, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -467,12 +467,15 @@ public class IniReader
             byte* end = ptr + buffer_size;
 
             // Parsing stops at the first NUL byte, so any text after an embedded zero is ignored.
-            for (byte* pCur = ptr; pCur < end && *pCur != 0; pCur++)
+            for (byte* pCur = ptr; pCur < end; pCur++)
             {
                 switch (*pCur)
                 {
-                    // A line is only recorded when a newline arrives. The appended NUL never
-                    // triggers this, so text on the last line with no newline after it is dropped.
+                    // The first NUL ends the last line, which is recorded as if a newline came.
+                    case 0x00:
+                        end = pCur + 1;
+                        goto case 0x0A;
+                    // A line is recorded when a newline arrives.
                     case 0x0A: // '\n'
                     case 0x0D: // '\r'
                         {

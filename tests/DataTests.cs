@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
@@ -157,12 +158,25 @@ public class IniTests
         Assert.Equal(5000, ini.ReadInteger(sect, "port", 0));
         Assert.Equal(1.5f, ini.ReadFloat(sect, "rate", 0));
         Assert.Equal("ann", ini.ReadString(sect + 1, "name", ""));
+
+        // A machine whose culture writes decimals with a comma reads the same numbers.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1.5f, ini.ReadFloat("server", "rate", 0));
+            Assert.Equal(1.5f, ini.ReadFloat(sect, "rate", 0));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
     public void IniReader_ParsingRules()
     {
-        IniReader ini = Load("; comment\n// comment\ntop = 1\n[a]\n  key \t=  spaced value  \nkey = second\nflag\n[b]\nlast = lost");
+        IniReader ini = Load("; comment\n// comment\ntop = 1\n[a]\n  key \t=  spaced value  \nkey = second\nflag\n[b]\nlast = kept");
         // Items before the first section go into a section named "".
         Assert.Equal(1, ini.ReadInteger("", "top", 0));
         Assert.Equal(1u, ini.GetItemCount(""));
@@ -171,9 +185,8 @@ public class IniTests
         // A key without '=' has an empty value.
         Assert.True(ini.FindItem("a", "flag"));
         Assert.Equal("", ini.ReadString("a", "flag", "def"));
-        // The last line, with no newline after it, is dropped.
-        Assert.True(ini.FindSection("b"));
-        Assert.Equal(0u, ini.GetItemCount("b"));
+        // The last line, with no newline after it, is read.
+        Assert.Equal("kept", ini.ReadString("b", "last", ""));
         // A missing key or section gives the default.
         Assert.Equal("def", ini.ReadString("a", "none", "def"));
         Assert.Equal(7, ini.ReadInteger("none", "top", 7));
