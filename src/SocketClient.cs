@@ -430,8 +430,12 @@ public class SocketClient : IEntity
 
             int nsend = (int)m_nSendOffset;
             int nsendremain = (int)m_nSendRemain;
-            IAsyncResult writeResult = m_Socket.BeginSend(m_pOutBuf, (int)m_nSendOffset,
-                (int)m_nSendRemain, 0, new AsyncCallback(WriteCallback), this);
+            // A send may still be pending when the next frame is staged in m_pOutBuf, so each
+            // send takes its own copy of the frame.
+            byte[] pSend = new byte[nsendremain];
+            Array.Copy(m_pOutBuf, nsend, pSend, 0, nsendremain);
+            IAsyncResult writeResult = m_Socket.BeginSend(pSend, 0,
+                nsendremain, 0, new AsyncCallback(WriteCallback), this);
         }
         catch (Exception ex)
         {

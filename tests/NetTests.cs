@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -307,6 +308,39 @@ public class NetRuleTests
             net.Core.Update();
             Assert.False(net.Sock.SendData(new byte[] { 10 }, 1));
         }
+    }
+
+    [Fact]
+    public void SocketClient_FramesSentWhileOthersArePendingArriveWhole()
+    {
+        // A server of the test's own that reads nothing until all is sent, so sends stay pending.
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        using (Net net = new Net(false))
+        {
+            net.Sock.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            using (Socket server = listener.AcceptSocket())
+            {
+                net.Wait("OnConnect True");
+                MemoryStream expected = new MemoryStream();
+                for (int i = 1; i <= 100; ++i)
+                {
+                    byte[] frame = new byte[60000];
+                    Array.Fill(frame, (byte)i);
+                    Assert.True(net.Sock.SendData(frame, (uint)frame.Length));
+                    expected.Write(frame);
+                    expected.Write(new byte[] { 0xEE, 0xEE });
+                }
+                byte[] got = new byte[expected.Length];
+                int count = 0;
+                while (count < got.Length)
+                {
+                    count += server.Receive(got, count, got.Length - count, SocketFlags.None);
+                }
+                Assert.True(expected.ToArray().AsSpan().SequenceEqual(got));
+            }
+        }
+        listener.Stop();
     }
 
     [Fact]
