@@ -347,9 +347,14 @@ public class SocketClient : IEntity
         catch (Exception ex)
         {
             Core.TraceLog(ex.Message);
-            // A failed receive throws away the partial frame, so the next frame starts clean.
+            // A failed receive throws away the partial frame, so the next frame starts clean. A
+            // link that it found broken leaves CONNECTED, which stops the ReadSocket chain.
             m_nInPrior = 0;
             m_nInCount = 0;
+            if (m_nState == WORK_STATE_ENUM.CONNECTED && !m_Socket.Connected)
+            {
+                m_nState = WORK_STATE_ENUM.FAILED;
+            }
         }
         finally
         {
