@@ -78,6 +78,9 @@ public class NetJobTests
             Assert.Equal(1, accept.GetRoleCount());
             Assert.Equal("bobby", Text(accept.GetRoleName(0)));
             Assert.Equal("mage 7", Text(accept.GetRoleParam(0)));
+            // A login string too long for the message is refused.
+            byte[] too_long = new byte[600];
+            Assert.False(net.Sender.LoginByString(ref account, ref too_long));
 
             net.Sender.ChooseRole(Net.Bytes("bobby"));
             net.Wait("OnChooseSucceed");

@@ -43,6 +43,16 @@ namespace MyNet
         {
             unsafe
             {
+                // Refused when the strings, with their lengths and terminators, and a reconnect's
+                // type do not fit in buffer.
+                long nNeed = start + 3 * (sizeof(int) + 1) + account.Length + password.Length + login_string.Length
+                    + (login_type == (int)LOGIN_TYPE_ENUM.LOGIN_TYPE_RECONNECT ? sizeof(int) : 0);
+                if (nNeed > buffer.Length)
+                {
+                    Core.TraceLog("GameSender::send_login message too long");
+                    return false;
+                }
+
                 uint dst_cur = start;     // 0: nMsgType
                 fixed (byte* pDst = buffer)
                 {
