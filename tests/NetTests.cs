@@ -336,6 +336,7 @@ public class NetRuleTests
                 }
                 byte[] got = new byte[expected.Length];
                 int count = 0;
+                server.ReceiveTimeout = 5000;
                 while (count < got.Length)
                 {
                     count += server.Receive(got, count, got.Length - count, SocketFlags.None);
