@@ -61,12 +61,12 @@ public class StoreFactory
 
     public unsafe void Write(byte* buf, uint len)
 	{
-		uint num = this.m_nPosi + len;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + len;
+		if (need_size > this.m_nMaxLen)
 		{
 			// Growth comes before pinning, because ExpandBuffer replaces m_pData and the pointer
 			// must address the new array.
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -77,10 +77,10 @@ public class StoreFactory
 
 	public unsafe void WriteBool(bool data)
 	{
-		uint num = this.m_nPosi + 1u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 1u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -92,10 +92,10 @@ public class StoreFactory
 
 	public unsafe void WriteByte(byte data)
 	{
-		uint num = this.m_nPosi + 1u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 1u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -107,10 +107,10 @@ public class StoreFactory
 	//写入一个16位的值
     public unsafe void WriteWord(ushort data)
 	{
-		uint num = this.m_nPosi + 2u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 2u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -122,10 +122,10 @@ public class StoreFactory
 	//写入一个32位的值
     public unsafe void WriteInt(int data)
 	{
-		uint num = this.m_nPosi + 4u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 4u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -137,10 +137,10 @@ public class StoreFactory
 	//写入一个64位的值
     public unsafe void WriteInt64(long data)
 	{
-		uint num = this.m_nPosi + 8u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 8u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -152,10 +152,10 @@ public class StoreFactory
 	//写入一个单精度浮点
     public unsafe void WriteFloat(float data)
 	{
-		uint num = this.m_nPosi + 4u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 4u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -172,10 +172,10 @@ public class StoreFactory
 	//写入一个双精度浮点
     public unsafe void WriteDouble(double data)
 	{
-		uint num = this.m_nPosi + 8u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 8u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
@@ -192,41 +192,41 @@ public class StoreFactory
 	//写入一个字符串
     public unsafe void WriteString(byte[] data)
 	{
-		uint num = (uint)data.Length;
+		uint len = (uint)data.Length;
 		// Layout is a 4-byte length that counts the terminator, then the bytes, then a zero.
 		// Example: 3 bytes write length 4 and take 8 bytes in all.
-		uint num2 = this.m_nPosi + 4u + num + 1u;
-		if (num2 > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 4u + len + 1u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num2);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
-			*(int*)(arr + this.m_nPosi) = (int)num + 1;
+			*(int*)(arr + this.m_nPosi) = (int)len + 1;
 		}
 		this.m_nPosi += 4u;
 		fixed (byte* arr = this.m_pData)
 		{
-			MemTool.memcpy(arr + this.m_nPosi, data, (uint)num);
-			*(sbyte*)(arr + (this.m_nPosi + num)) = 0;
+			MemTool.memcpy(arr + this.m_nPosi, data, len);
+			*(sbyte*)(arr + (this.m_nPosi + len)) = 0;
 		}
-		this.m_nPosi += num + 1u;
+		this.m_nPosi += len + 1u;
 	}
 
 	//写入一个64位的整型
     public unsafe void WriteObject(GAMEID data)
 	{
-		uint num = this.m_nPosi + 8u;
-		if (num > this.m_nMaxLen)
+		uint need_size = this.m_nPosi + 8u;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num);
+			this.ExpandBuffer(need_size);
 		}
 		// Ident fills the low 32 bits and serial the high 32; serial 2 with ident 5 gives
 		// 0x0000000200000005.
-		long num2 = data.m_nIdent + ((long)data.m_nSerial << 32);
+		long value = data.m_nIdent + ((long)data.m_nSerial << 32);
 		fixed (byte* arr = this.m_pData)
 		{
-			byte* ptr = (byte*)(&num2);
+			byte* ptr = (byte*)(&value);
 			for (int i = 0; i < 8; i++)
 			{
 				*(arr + (this.m_nPosi + i)) = (*ptr);
@@ -241,35 +241,35 @@ public class StoreFactory
 	{
 		// Counts units up to the first zero or the array end, and a terminator is always written.
 		// Example: units h, i, 0 write length 6 and take 10 bytes.
-		uint num = 0u;
+		uint count = 0u;
 		for (int i = 0; i < data.Length; i++)
 		{
 			if (data[i] == 0)
 			{
 				break;
 			}
-			num += 1u;
+			count += 1u;
 		}
-		uint num2 = (num + 1u) * 2u;
-		uint num3 = this.m_nPosi + 4u + num2;
-		if (num3 > this.m_nMaxLen)
+		uint size = (count + 1u) * 2u;
+		uint need_size = this.m_nPosi + 4u + size;
+		if (need_size > this.m_nMaxLen)
 		{
-			this.ExpandBuffer(num3);
+			this.ExpandBuffer(need_size);
 		}
 		fixed (byte* arr = this.m_pData)
 		{
-			*(int*)(arr + this.m_nPosi) = (int)num2;
+			*(int*)(arr + this.m_nPosi) = (int)size;
 		}
 		this.m_nPosi += 4u;
 		fixed (byte* arr = this.m_pData)
 		{
 			fixed (ushort* buf = data)
 			{
-				MemTool.memcpy(arr + this.m_nPosi, (byte*)buf, num2 - 2u);
-				*(ushort*)(arr + (this.m_nPosi + num2 - 2u)) = 0;
+				MemTool.memcpy(arr + this.m_nPosi, (byte*)buf, size - 2u);
+				*(ushort*)(arr + (this.m_nPosi + size - 2u)) = 0;
 			}
 		}
-		this.m_nPosi += num2;
+		this.m_nPosi += size;
 	}
 
 	private void ExpandBuffer(uint need_size)
@@ -280,16 +280,16 @@ public class StoreFactory
 		{
 			throw new Exception("Out range");
 		}
-		uint num = this.m_nMaxLen * 2u;
+		uint new_size = this.m_nMaxLen * 2u;
 		// Example: capacity 100 needing 350 grows to 700. A zero capacity always takes this
 		// branch.
-		if (need_size > num)
+		if (need_size > new_size)
 		{
-			num = need_size * 2u;
+			new_size = need_size * 2u;
 		}
-		byte[] array = new byte[num];
-		this.m_pData.CopyTo(array, 0);
-		this.m_pData = array;
-		this.m_nMaxLen = num;
+		byte[] new_data = new byte[new_size];
+		this.m_pData.CopyTo(new_data, 0);
+		this.m_pData = new_data;
+		this.m_nMaxLen = new_size;
 	}
 }
