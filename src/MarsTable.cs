@@ -6,7 +6,7 @@ using System.Text;
 /// </summary>
 public class MarsTable : IMarsTable
 {
-	private MarsTable.var_node_t[] m_pBuckets;
+	private var_node_t[] m_pBuckets;
 	private uint m_nSize;
 	private uint m_nCount;
 
@@ -16,7 +16,7 @@ public class MarsTable : IMarsTable
 		this.m_nCount = 0u;
 		if (size != 0u)
 		{
-			this.m_pBuckets = new MarsTable.var_node_t[(int)size];
+			this.m_pBuckets = new var_node_t[size];
 			for (int i = 0; i < this.m_pBuckets.Length; i++)
 			{
 				this.m_pBuckets[i] = null;
@@ -35,14 +35,14 @@ public class MarsTable : IMarsTable
 		this.m_nSize = nSize;
 		if (nSize != 0u)
 		{
-			this.m_pBuckets = new MarsTable.var_node_t[(int)nSize];
-			for (uint num = 0u; num < nSize; num += 1u)
+			this.m_pBuckets = new var_node_t[nSize];
+			for (uint i = 0u; i < nSize; i += 1u)
 			{
-				for (MarsTable.var_node_t var_node_t = src.m_pBuckets[(int)(num)]; var_node_t != null; var_node_t = var_node_t.pNext)
+				for (var_node_t node = src.m_pBuckets[i]; node != null; node = node.pNext)
 				{
 					// Values are re-added by reference, not cloned, so both tables share the same
 					// IMars objects.
-					this.Add(var_node_t.sKey, var_node_t.Value);
+					this.Add(node.sKey, node.Value);
 				}
 			}
 		}
@@ -60,11 +60,11 @@ public class MarsTable : IMarsTable
 	public override uint GetKeyList(IMarsList result)
 	{
 		result.Clear();
-		for (uint num = 0u; num < this.m_nSize; num += 1u)
+		for (uint i = 0u; i < this.m_nSize; i += 1u)
 		{
-			for (MarsTable.var_node_t var_node_t = this.m_pBuckets[(int)(num)]; var_node_t != null; var_node_t = var_node_t.pNext)
+			for (var_node_t node = this.m_pBuckets[i]; node != null; node = node.pNext)
 			{
-				result.IncUtf8Bytes(Encoding.UTF8.GetBytes(var_node_t.sKey));
+				result.IncUtf8Bytes(Encoding.UTF8.GetBytes(node.sKey));
 			}
 		}
 		return result.GetCount();
@@ -72,12 +72,12 @@ public class MarsTable : IMarsTable
 
 	public override IMars GetValue(string key)
 	{
-		MarsTable.var_node_t var_node_t = this.FindNode(key);
-		if (var_node_t == null)
+		var_node_t node = this.FindNode(key);
+		if (node == null)
 		{
 			return null;
 		}
-		return var_node_t.Value;
+		return node.Value;
 	}
 
 	public override bool Exist(string key)
@@ -97,14 +97,14 @@ public class MarsTable : IMarsTable
 		// lookups see the newest entry and Remove drops that one first.
 		uint hashValue = InLine.GetHashValue(key);
 		uint bucket = this.GetBucket(hashValue);
-		MarsTable.var_node_t var_node_t = this.NewNode(key, value);
-		var_node_t.pNext = this.m_pBuckets[(int)(bucket)];
+		var_node_t node = this.NewNode(key, value);
+		node.pNext = this.m_pBuckets[bucket];
 		// The cached hash lets Expand rehash without the key, and it filters chain entries cheaply
 		// before the string compare.
-		var_node_t.nHash = hashValue;
-		this.m_pBuckets[(int)(bucket)] = var_node_t;
+		node.nHash = hashValue;
+		this.m_pBuckets[bucket] = node;
 		this.m_nCount += 1u;
-		return var_node_t.Value;
+		return node.Value;
 	}
 
 	public override bool Remove(string key)
@@ -116,12 +116,12 @@ public class MarsTable : IMarsTable
 		}
 		uint hashValue = InLine.GetHashValue(key);
 		uint bucket = this.GetBucket(hashValue);
-		for (MarsTable.var_node_t var_node_t = this.m_pBuckets[(int)(bucket)]; var_node_t != null; var_node_t = var_node_t.pNext)
+		for (var_node_t node = this.m_pBuckets[bucket]; node != null; node = node.pNext)
 		{
-			if (var_node_t.nHash == hashValue && var_node_t.sKey == key)
+			if (node.nHash == hashValue && node.sKey == key)
 			{
-				this.EraseNode(bucket, var_node_t);
-				this.DeleteNode(var_node_t);
+				this.EraseNode(bucket, node);
+				this.DeleteNode(node);
 				this.m_nCount -= 1u;
 				return true;
 			}
@@ -131,24 +131,24 @@ public class MarsTable : IMarsTable
 
 	public override void Clear()
 	{
-		for (uint num = 0u; num < this.m_nSize; num += 1u)
+		for (uint i = 0u; i < this.m_nSize; i += 1u)
 		{
-			MarsTable.var_node_t var_node_t = this.m_pBuckets[(int)(num)];
-			while (var_node_t != null)
+			var_node_t node = this.m_pBuckets[i];
+			while (node != null)
 			{
-				MarsTable.var_node_t pNext = var_node_t.pNext;
-				this.DeleteNode(var_node_t);
-				var_node_t = pNext;
+				var_node_t pNext = node.pNext;
+				this.DeleteNode(node);
+				node = pNext;
 			}
-			this.m_pBuckets[(int)(num)] = null;
+			this.m_pBuckets[i] = null;
 		}
 		this.m_nCount = 0u;
 	}
 
 	public override void Assign(string key, IMars value)
 	{
-		MarsTable.var_node_t var_node_t = this.FindNode(key);
-		if (var_node_t == null)
+		var_node_t node = this.FindNode(key);
+		if (node == null)
 		{
 			this.Add(key, value);
 		}
@@ -156,7 +156,7 @@ public class MarsTable : IMarsTable
 		{
 			// An existing entry keeps its own object and copies from the given value; only a new
 			// key stores the passed reference.
-			var_node_t.Value.Assign(value);
+			node.Value.Assign(value);
 		}
 	}
 
@@ -165,41 +165,41 @@ public class MarsTable : IMarsTable
 		return hash % this.m_nSize;
 	}
 
-	private MarsTable.var_node_t NewNode(string key, IMars value)
+	private var_node_t NewNode(string key, IMars value)
 	{
-		return new MarsTable.var_node_t
+		return new var_node_t
 		{
 			sKey = key,
 			Value = value
 		};
 	}
 
-	private void DeleteNode(MarsTable.var_node_t p)
+	private void DeleteNode(var_node_t p)
 	{
 	}
 
-	private void EraseNode(uint bucket, MarsTable.var_node_t p)
+	private void EraseNode(uint bucket, var_node_t p)
 	{
-		MarsTable.var_node_t var_node_t = this.m_pBuckets[(int)(bucket)];
-		if (var_node_t == p)
+		var_node_t node = this.m_pBuckets[bucket];
+		if (node == p)
 		{
-			this.m_pBuckets[(int)(bucket)] = p.pNext;
+			this.m_pBuckets[bucket] = p.pNext;
 		}
 		else
 		{
-			while (var_node_t != null)
+			while (node != null)
 			{
-				if (var_node_t.pNext == p)
+				if (node.pNext == p)
 				{
-					var_node_t.pNext = p.pNext;
+					node.pNext = p.pNext;
 					break;
 				}
-				var_node_t = var_node_t.pNext;
+				node = node.pNext;
 			}
 		}
 	}
 
-	private MarsTable.var_node_t FindNode(string key)
+	private var_node_t FindNode(string key)
 	{
 		if (this.m_nSize == 0u)
 		{
@@ -207,11 +207,11 @@ public class MarsTable : IMarsTable
 		}
 		uint hashValue = InLine.GetHashValue(key);
 		uint bucket = this.GetBucket(hashValue);
-		for (MarsTable.var_node_t var_node_t = this.m_pBuckets[(int)(bucket)]; var_node_t != null; var_node_t = var_node_t.pNext)
+		for (var_node_t node = this.m_pBuckets[bucket]; node != null; node = node.pNext)
 		{
-			if (var_node_t.nHash == hashValue && var_node_t.sKey == key)
+			if (node.nHash == hashValue && node.sKey == key)
 			{
-				return var_node_t;
+				return node;
 			}
 		}
 		return null;
@@ -220,32 +220,32 @@ public class MarsTable : IMarsTable
 	private void Expand()
 	{
 		// Example: 7 buckets grow to 15; sizes stay odd.
-		uint num = this.m_nSize * 2u + 1u;
-		MarsTable.var_node_t[] array = new MarsTable.var_node_t[(int)(num)];
-		for (int i = 0; i < array.Length; i++)
+		uint new_size = this.m_nSize * 2u + 1u;
+		var_node_t[] buckets = new var_node_t[new_size];
+		for (int i = 0; i < buckets.Length; i++)
 		{
-			array[i] = null;
+			buckets[i] = null;
 		}
 		uint nSize = this.m_nSize;
-		for (uint num2 = 0u; num2 < nSize; num2 += 1u)
+		for (uint i = 0u; i < nSize; i += 1u)
 		{
-			MarsTable.var_node_t pNext = this.m_pBuckets[(int)(num2)];
-			while (pNext != null)
+			var_node_t node = this.m_pBuckets[i];
+			while (node != null)
 			{
-				MarsTable.var_node_t var_node_t = pNext.pNext;
-				uint num3 = pNext.nHash % num;
-				pNext.pNext = array[(int)(num3)];
-				array[(int)(num3)] = pNext;
-				pNext = var_node_t;
+				var_node_t next = node.pNext;
+				uint bucket = node.nHash % new_size;
+				node.pNext = buckets[bucket];
+				buckets[bucket] = node;
+				node = next;
 			}
 		}
-		this.m_pBuckets = array;
-		this.m_nSize = num;
+		this.m_pBuckets = buckets;
+		this.m_nSize = new_size;
 	}
 
 	private class var_node_t
 	{
-		public MarsTable.var_node_t pNext;
+		public var_node_t pNext;
 
 		public uint nHash;
 
