@@ -10,7 +10,7 @@ public class MemTool
 		{
 			// Only the array side is bounds-checked. An overrun there throws after the earlier
 			// bytes are copied, and it is logged and reported as false.
-			for (int i = 0; i < (long)((ulong)len); i++)
+			for (int i = 0; i < len; i++)
 			{
 				dst[i] = src[i];
 			}
@@ -27,7 +27,7 @@ public class MemTool
 	{
 		try
 		{
-			for (int i = 0; i < (long)((ulong)len); i++)
+			for (int i = 0; i < len; i++)
 			{
 				dst[i] = src[i];
 			}
@@ -45,7 +45,7 @@ public class MemTool
 	{
 		try
 		{
-			for (int i = 0; i < (long)((ulong)len); i++)
+			for (int i = 0; i < len; i++)
 			{
 				dst[i] = src[i];
 			}
@@ -62,7 +62,7 @@ public class MemTool
 	public static bool memcpy(byte[] dst, byte[] src, uint len)
 	{
 		// Unlike the other overloads, errors throw here instead of returning false.
-		Array.Copy(src, 0L, dst, 0L, (long)len);
+		Array.Copy(src, 0, dst, 0, len);
 		return true;
 	}
 
@@ -70,7 +70,7 @@ public class MemTool
 	{
 		try
 		{
-			for (int i = 0; i < (long)((ulong)len); i++)
+			for (int i = 0; i < len; i++)
 			{
 				dst[i] = src[i];
 			}
@@ -85,44 +85,44 @@ public class MemTool
 
 	public static object BytesToStuct(byte[] bytes, int offset, Type type)
 	{
-		int num = Marshal.SizeOf(type);
+		int size = Marshal.SizeOf(type);
 		// Returns null when fewer than SizeOf(type) bytes remain after offset.
-		if (num > bytes.Length - offset)
+		if (size > bytes.Length - offset)
 		{
 			return null;
 		}
-		IntPtr intPtr = Marshal.AllocHGlobal(num);
+		IntPtr buffer = Marshal.AllocHGlobal(size);
 		object result;
 		try
 		{
-			Marshal.Copy(bytes, offset, intPtr, num);
-			result = Marshal.PtrToStructure(intPtr, type);
+			Marshal.Copy(bytes, offset, buffer, size);
+			result = Marshal.PtrToStructure(buffer, type);
 		}
 		finally
 		{
 			// Frees the unmanaged copy even when marshalling throws.
-			Marshal.FreeHGlobal(intPtr);
+			Marshal.FreeHGlobal(buffer);
 		}
 		return result;
 	}
 
 	public static byte[] StructToBytes(object structObj)
 	{
-		int num = Marshal.SizeOf(structObj);
-		IntPtr intPtr = Marshal.AllocHGlobal(num);
-		byte[] array;
+		int size = Marshal.SizeOf(structObj);
+		IntPtr buffer = Marshal.AllocHGlobal(size);
+		byte[] bytes;
 		try
 		{
 			// false: the buffer is freshly allocated, so there is no old content to release.
-			Marshal.StructureToPtr(structObj, intPtr, false);
-			array = new byte[num];
-			Marshal.Copy(intPtr, array, 0, num);
+			Marshal.StructureToPtr(structObj, buffer, false);
+			bytes = new byte[size];
+			Marshal.Copy(buffer, bytes, 0, size);
 		}
 		finally
 		{
-			Marshal.FreeHGlobal(intPtr);
+			Marshal.FreeHGlobal(buffer);
 		}
-		return array;
+		return bytes;
 	}
 
 	public static uint StructSizeof(Type structtype)
