@@ -55,7 +55,7 @@ public class SocketClient : IEntity
     {
         // Raw receive buffer for one BeginReceive. ReadCallback scans it from index 0 up to the
         // received count.
-        m_pBuffer = new byte[(int)BUFFER_LEN];
+        m_pBuffer = new byte[BUFFER_LEN];
         m_nInPrior = 0;
         m_nInCount = 0;
         m_nSendRemain = 0;
@@ -64,10 +64,10 @@ public class SocketClient : IEntity
         m_nState = WORK_STATE_ENUM.UNKNOW;
         // Holds the frame being assembled across receives. It is only reset when a terminator or
         // an exception is seen.
-        m_pInBuf = new byte[(int)BUFFER_LEN];
+        m_pInBuf = new byte[BUFFER_LEN];
         // Escaping can double each 0xEE byte and adds 2 terminator bytes. A 0xfffe-byte payload
         // therefore needs at most 131070 bytes, which fits in 131072.
-        m_pOutBuf = new byte[(int)BUFFER_LEN];
+        m_pOutBuf = new byte[BUFFER_LEN];
         m_pRecvBuf = new MyNet.GetBuf(8 * 255, 256 * 1024);
 
         m_pGameReceiver = new MyNet.NetAccept();
@@ -140,7 +140,7 @@ public class SocketClient : IEntity
         uint len;
         while (m_pRecvBuf.Peek(out pdata, out len))
         {
-            m_pGameReceiver.ProcessMessage(ref pdata, (uint)len);
+            m_pGameReceiver.ProcessMessage(ref pdata, len);
             m_pRecvBuf.Erase();
         }
     }
@@ -196,7 +196,7 @@ public class SocketClient : IEntity
             // Set before BeginConnect, whose callback may already have set the outcome when it
             // returns.
             m_nState = WORK_STATE_ENUM.CONNECTING;
-            IAsyncResult connectResult = m_Socket.BeginConnect(
+            m_Socket.BeginConnect(
                 localEP,
                 new AsyncCallback(ConnectCallback),
                 this);
@@ -381,7 +381,6 @@ public class SocketClient : IEntity
     /// </summary>
     private uint MakeSendData(byte[] pdata, uint len)
     {
-        int ii = (int)len;
         uint destlen = 0;
 
         for (uint i = 0; i < len; ++i)
@@ -439,7 +438,7 @@ public class SocketClient : IEntity
             // send takes its own copy of the frame.
             byte[] pSend = new byte[nsendremain];
             Array.Copy(m_pOutBuf, nsend, pSend, 0, nsendremain);
-            IAsyncResult writeResult = m_Socket.BeginSend(pSend, 0,
+            m_Socket.BeginSend(pSend, 0,
                 nsendremain, 0, new AsyncCallback(WriteCallback), this);
         }
         catch (Exception ex)
