@@ -33,7 +33,7 @@ public class EntManager
         {
             // Compares references, so only this exact instance matches. Only the first occurrence
             // is removed, and AddFrameExecute does not reject duplicates.
-            if ((object)m_FrameExecute[i] == (object)pEntity)
+            if (m_FrameExecute[i] == pEntity)
             {
                 m_FrameExecute.RemoveAt(i);
                 m_bModified = true;

@@ -17,9 +17,9 @@ public class GAMEID
         m_nSerial = value.m_nSerial;
     }
 
-    public GAMEID(int idenx, int serial)
+    public GAMEID(int ident, int serial)
     {
-        m_nIdent = idenx;
+        m_nIdent = ident;
         m_nSerial = serial;
     }
 
@@ -115,8 +115,8 @@ public abstract class IMarsList
     /// values are cast to signed types, so uint values above int.MaxValue become negative.
     /// </summary>
     public static IMarsList operator +(IMarsList a, bool val) { a.IncBool(val); return a; }
-    public static IMarsList operator +(IMarsList a, byte val) { a.IncInt((int)val); return a; }
-    public static IMarsList operator +(IMarsList a, short val) { a.IncInt((int)val); return a; }
+    public static IMarsList operator +(IMarsList a, byte val) { a.IncInt(val); return a; }
+    public static IMarsList operator +(IMarsList a, short val) { a.IncInt(val); return a; }
     public static IMarsList operator +(IMarsList a, int val) { a.IncInt(val); return a; }
     public static IMarsList operator +(IMarsList a, uint val) { a.IncInt((int)val); return a; }
     public static IMarsList operator +(IMarsList a, long val) { a.IncLong(val); return a; }

@@ -16,7 +16,7 @@ public class InLine
     /// </summary>
     static public bool DoubleEqual(double value1, double value2)
     {
-        return (value1 == value2) || (Math.Abs((double)(value1 - value2)) < DOUBLE_DELTA);
+        return (value1 == value2) || (Math.Abs(value1 - value2) < DOUBLE_DELTA);
     }
 
     static public bool FloatEqual(float value1, float value2)
@@ -42,7 +42,7 @@ public class InLine
 
     static public bool IsZero(double value)
     {
-        return Math.Abs((double)value) < DOUBLE_DELTA;
+        return Math.Abs(value) < DOUBLE_DELTA;
     }
 
     static public bool IsZero(float value)
@@ -105,7 +105,7 @@ public class InLine
     {
         UInt32 i = 0;
 
-        while (*(p + i) != ((byte)0))
+        while (*(p + i) != 0)
         {
             i++;
             if (i > 10000)

@@ -332,7 +332,7 @@ public class IniReader
         string szValue = GetData(section, key);
         if (szValue != null)
         {
-            return (string)szValue;
+            return szValue;
         }
 
         return def;
@@ -342,7 +342,7 @@ public class IniReader
         string buffer = GetData(section, key);
         if (buffer != null)
         {
-            return (float)float.Parse(buffer, System.Globalization.CultureInfo.InvariantCulture);
+            return float.Parse(buffer, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         return def;
@@ -662,14 +662,14 @@ public class IniReader
             return null;
 
         byte[] nametemp = System.Text.Encoding.UTF8.GetBytes(name);
-        uint nTempHAshCode = InLine.GetHashValue(nametemp);
+        uint nHashCode = InLine.GetHashValue(nametemp);
 
         fixed (byte* p = m_pBuffer)
         {
             for (int i = 0; i < nendpos;i++ )
             {
                 string str = InLine.StrGetString(p + m_Sections[i].nNamePos);
-                if (m_Sections[i].nHash == nTempHAshCode && str == name)
+                if (m_Sections[i].nHash == nHashCode && str == name)
                 {
                     return m_Sections[i];
                 }
@@ -682,14 +682,14 @@ public class IniReader
     {
         uint nEnd = pSection.nItemStart + pSection.nItemCount;
         byte[] nametemp = System.Text.Encoding.UTF8.GetBytes(name);
-        uint nTempHAshCode = InLine.GetHashValue(nametemp);
+        uint nHashCode = InLine.GetHashValue(nametemp);
 
         fixed (byte* p = m_pBuffer)
         {
             for (int i = (int)pSection.nItemStart; i < nEnd; i++)
             {
                 string str = InLine.StrGetString(p + m_Items[i].nNamePos);
-                if (m_Items[i].nHash == nTempHAshCode && str == name)
+                if (m_Items[i].nHash == nHashCode && str == name)
                 {
                     return m_Items[i];
                 }

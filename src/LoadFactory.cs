@@ -185,8 +185,7 @@ public class LoadFactory
         fixed (byte* p = m_pData)
         {
             // Copies byte by byte into the local so the source does not need 4-byte alignment.
-            void* t = (void*)(&val);
-            byte* pTmp = (byte*)t;
+            byte* pTmp = (byte*)&val;
 
             for (int i = 0; i < 4; i++)
             {
@@ -210,8 +209,7 @@ public class LoadFactory
 
         fixed (byte* p = m_pData)
         {
-            void* t = (void*)(&val);
-            byte* pTmp = (byte*)t;
+            byte* pTmp = (byte*)&val;
 
             for (int i = 0; i < 8; i++)
             {
