@@ -391,9 +391,7 @@ public class MarsList : IMarsList
         if (m_pData[index].nType != MARSType.MRSTY_UTF8STR)
             return new byte[0];
 
-        byte[] value = m_pData[index].utf8strValue;
-
-        return value;
+        return m_pData[index].utf8strValue;
     }
 
     override public string GetUtf8String(UInt32 index) 
@@ -404,9 +402,7 @@ public class MarsList : IMarsList
         if (m_pData[index].nType != MARSType.MRSTY_UTF8STR)
             return "";
 
-        string value = Encoding.UTF8.GetString(m_pData[index].utf8strValue);
-
-        return value;
+        return Encoding.UTF8.GetString(m_pData[index].utf8strValue);
     }
 
     /// <summary>
