@@ -55,8 +55,8 @@ namespace ComponentAce.Compression.Libs.zlib
 					}
 					while (--n != 0);
 				}
-				adler32 %= 65521L;
-				adler64 %= 65521L;
+				adler32 %= BASE;
+				adler64 %= BASE;
 			}
 			// Example: "a" from a start of 1 gives sums 98 and 98, so 0x00620062.
 			return (adler64 << 16) | adler32;
