@@ -449,7 +449,7 @@ namespace MyNet
             String ident = String.Format("{0}", vv.nViewId);
             if (m_pClient != null)
             {
-                NetView pView = m_pClient.CreateView(ident, (int)vv.nCapacity);
+                NetView pView = m_pClient.CreateView(ident, vv.nCapacity);
                 if (pView != null)
                 {
                     // 取出数据
@@ -468,7 +468,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnCreateView(ident, (int)vv.nCapacity, (int)vv.nCount);
+            m_pGameMsgHandler.OnCreateView(ident, vv.nCapacity, vv.nCount);
 
             return true;
         }
@@ -527,7 +527,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnViewProperty(ident, (int)vv.nCount);
+            m_pGameMsgHandler.OnViewProperty(ident, vv.nCount);
 
             return true;
         }
@@ -565,7 +565,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnViewAdd(ident, objident, (int)vv.nCount);
+            m_pGameMsgHandler.OnViewAdd(ident, objident, vv.nCount);
             return true;
         }
 
@@ -757,7 +757,7 @@ namespace MyNet
                 return false;
             }
 
-            m_pGameMsgHandler.OnLoginSucceed((int)vv.nRoles);
+            m_pGameMsgHandler.OnLoginSucceed(vv.nRoles);
 
             return true;
         }
@@ -787,7 +787,7 @@ namespace MyNet
                 return false;
             }
 
-            uint count = (uint)vv.nCount;
+            uint count = vv.nCount;
             uint limit = Math.Min(len, (uint)pdata.Length);
 
             m_PropertyTable.Clear();
@@ -835,7 +835,7 @@ namespace MyNet
                 return false;
             }
 
-            uint count = (uint)vv.nCount;
+            uint count = vv.nCount;
             uint limit = Math.Min(len, (uint)pdata.Length);
 
             m_RecordTable.Clear();
@@ -868,7 +868,7 @@ namespace MyNet
                     item.nCols = cols;
                     for (uint j = 0; j < cols; ++j)
                     {
-                        int ptype = (int)*(pbyte + index);
+                        int ptype = *(pbyte + index);
                         index += 1;
                         item.ColTypes.Add(ptype);
                     }
@@ -909,7 +909,7 @@ namespace MyNet
                         byte[] solt = new byte[solt_len];
                         Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                         LoadFactory ar = new LoadFactory(solt, solt_len);
-                        if (!RecvProperty(pObj, ar, (uint)vv.nCount, false))
+                        if (!RecvProperty(pObj, ar, vv.nCount, false))
                         {
                             Core.TraceLog("GameReceiver::ServerAddObject property error");
                         }
@@ -925,7 +925,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnAddObject(ident, (int)vv.nCount);
+            m_pGameMsgHandler.OnAddObject(ident, vv.nCount);
 
             return true;
         }
@@ -997,7 +997,7 @@ namespace MyNet
                         byte[] solt = new byte[solt_len];
                         Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                         LoadFactory ar = new LoadFactory(solt, solt_len);
-                        if (!RecvRecordRow(pRec, vv.nIndex, ar, (uint)vv.nRow, (uint)vv.nRows))
+                        if (!RecvRecordRow(pRec, vv.nIndex, ar, vv.nRow, vv.nRows))
                         {
                             Core.TraceLog("GameReceiver::ServerRecordAddRow recv failed");
                             Core.TraceLog(name);
@@ -1006,7 +1006,7 @@ namespace MyNet
                     }
                 }
 
-                m_pGameMsgHandler.OnRecordAddRow(ident, name, (int)vv.nRow, (int)vv.nRows);
+                m_pGameMsgHandler.OnRecordAddRow(ident, name, vv.nRow, vv.nRows);
             }
             return true;
         }
@@ -1034,13 +1034,13 @@ namespace MyNet
                     }
                 }
 
-                m_pGameMsgHandler.OnRecordBeforeRemoveRow(ident, name, (int)vv.nRow);
+                m_pGameMsgHandler.OnRecordBeforeRemoveRow(ident, name, vv.nRow);
                 if (pObj != null)
                 {
                     NetRecord pRec = pObj.GetRecordList().Get(name);
                     if (pRec != null)
                     {
-                        if (!pRec.DeleteRow((uint)vv.nRow))
+                        if (!pRec.DeleteRow(vv.nRow))
                         {
                             Core.TraceLog("GameReceiver::ServerRecordDelRow delete row failed");
                             Core.TraceLog(name);
@@ -1053,7 +1053,7 @@ namespace MyNet
                         Core.TraceLog(name);
                     }
                 }
-                m_pGameMsgHandler.OnRecordRemoveRow(ident, name, (int)vv.nRow);
+                m_pGameMsgHandler.OnRecordRemoveRow(ident, name, vv.nRow);
             }
             return true;
         }
@@ -1087,7 +1087,7 @@ namespace MyNet
                         byte[] solt = new byte[solt_len];
                         Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                         LoadFactory ar = new LoadFactory(solt, solt_len);
-                        if (!RecvRecordGrid(pRec, vv.nIsViewObj, vv.nIdent, vv.nSerial, vv.nIndex, ar, (uint)vv.nCount))
+                        if (!RecvRecordGrid(pRec, vv.nIsViewObj, vv.nIdent, vv.nSerial, vv.nIndex, ar, vv.nCount))
                         {
                             Core.TraceLog("GameReceiver::ServerRecordGrid recv failed");
                             Core.TraceLog(name);
@@ -1101,7 +1101,7 @@ namespace MyNet
                     }
                 }
 
-                m_pGameMsgHandler.OnRecordGrid(ident, name, (int)vv.nCount);
+                m_pGameMsgHandler.OnRecordGrid(ident, name, vv.nCount);
             }
             return true;
         }
@@ -1176,7 +1176,6 @@ namespace MyNet
         bool ServerMoving(byte[] pdata, uint len)
         {
             server_msg_moving_t vv = (server_msg_moving_t)MemTool.BytesToStuct(pdata, 0, typeof(server_msg_moving_t));
-            int data_len = Marshal.SizeOf(typeof(server_msg_moving_t));
             if ((int)len != Marshal.SizeOf(vv))
             {
                 Core.TraceLog("GameReceiver::ServerMoving size error");
@@ -1239,7 +1238,7 @@ namespace MyNet
                     Core.TraceLog("GameReceiver::ServerAllDest no scene");
                 }
             }
-            m_pGameMsgHandler.OnAllDestination((int)vv.nCount);
+            m_pGameMsgHandler.OnAllDestination(vv.nCount);
             return true;
         }
 
@@ -1261,7 +1260,7 @@ namespace MyNet
                     byte[] solt = new byte[solt_len];
                     Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                     LoadFactory ar = new LoadFactory(solt, solt_len);
-                    if (!RecvProperty(pWorld, ar, (uint)vv.nCount, true))
+                    if (!RecvProperty(pWorld, ar, vv.nCount, true))
                     {
                         Core.TraceLog("GameReceiver::ServerSceneProperty property error");
                     }
@@ -1271,7 +1270,7 @@ namespace MyNet
                     Core.TraceLog("GameReceiver::ServerSceneProperty no scene");
                 }
             }
-            m_pGameMsgHandler.OnSceneProperty((int)vv.nCount);
+            m_pGameMsgHandler.OnSceneProperty(vv.nCount);
             return true;
         }
 
@@ -1299,12 +1298,12 @@ namespace MyNet
                     byte[] solt = new byte[solt_len];
                     Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                     LoadFactory ar = new LoadFactory(solt, solt_len);
-                    if (!RecvProperty(pObj, ar, (uint)vv.nCount, true))
+                    if (!RecvProperty(pObj, ar, vv.nCount, true))
                     {
                         Core.TraceLog("GameReceiver::ServerObjectProperty property error");
                     }
                 }
-                m_pGameMsgHandler.OnObjectProperty(ident, (int)vv.nCount);
+                m_pGameMsgHandler.OnObjectProperty(ident, vv.nCount);
             }
             else
             {
@@ -1320,7 +1319,7 @@ namespace MyNet
                         byte[] solt = new byte[solt_len];
                         Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                         LoadFactory ar = new LoadFactory(solt, solt_len);
-                        if (!RecvProperty(pItem, ar, (uint)vv.nCount, true))
+                        if (!RecvProperty(pItem, ar, vv.nCount, true))
                         {
                             Core.TraceLog("GameReceiver::ServerObjectProperty property error");
                         }
@@ -1330,7 +1329,7 @@ namespace MyNet
                         Core.TraceLog("GameReceiver::ServerObjectProperty no object");
                     }
                 }
-                m_pGameMsgHandler.OnViewObjProperty(ident, itemident, (int)vv.nCount);
+                m_pGameMsgHandler.OnViewObjProperty(ident, itemident, vv.nCount);
             }
             return true;
         }
@@ -1471,7 +1470,7 @@ namespace MyNet
                             byte[] solt = new byte[solt_len];
                             Array.Copy(pdata, ar.GetLength(), solt, 0, solt_len);
                             LoadFactory t_ar = new LoadFactory(solt, solt_len);
-                            if (!RecvProperty(pObj, t_ar, (uint)count, false))
+                            if (!RecvProperty(pObj, t_ar, count, false))
                             {
                                 Core.TraceLog("GameReceiver::ServerAddObject property error");
                             }
@@ -1487,7 +1486,7 @@ namespace MyNet
                         Core.TraceLog("GameReceiver::ServerAddObject no scene");
                     }
                 }
-                m_pGameMsgHandler.OnAddObject(ident, (int)obj_count);
+                m_pGameMsgHandler.OnAddObject(ident, obj_count);
             }
 
             return true;
@@ -1545,7 +1544,7 @@ namespace MyNet
                     byte[] solt = new byte[solt_len];
                     Array.Copy(pdata, Marshal.SizeOf(vv), solt, 0, solt_len);
                     LoadFactory ar = new LoadFactory(solt, solt_len);
-                    if (!RecvProperty(pWorld, ar, (uint)vv.nCount, false))
+                    if (!RecvProperty(pWorld, ar, vv.nCount, false))
                     {
                         Core.TraceLog("GameReceiver::ServerEntryScene property error");
                     }
@@ -1556,7 +1555,7 @@ namespace MyNet
                 }
             }
 
-            m_pGameMsgHandler.OnEntryScene(ident, (int)vv.nCount);
+            m_pGameMsgHandler.OnEntryScene(ident, vv.nCount);
 
             return true;
         }
@@ -1743,8 +1742,8 @@ namespace MyNet
             {
                 for (uint i = 0; i < count; ++i)
                 {
-                    uint row = (uint)ar.ReadWord();
-                    uint col = (uint)ar.ReadByte();
+                    uint row = ar.ReadWord();
+                    uint col = ar.ReadByte();
                     if (col >= m_RecordTable[(int)index].nCols)
                     {
                         Core.TraceLog("GameReceiver::RecvRecordGrid col error");

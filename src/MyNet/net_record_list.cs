@@ -82,7 +82,7 @@ namespace MyNet
             }
             else
             {
-                m_RowValues.Insert((int)row, (Mars[])pRow);
+                m_RowValues.Insert((int)row, pRow);
             }
 
             return true;
