@@ -282,7 +282,7 @@ namespace MyNet
             NetRecord pRecord = GetRecordList().Get(strPropertyName);
             if (pRecord != null)
             {
-                Mars pValue = new Mars();
+                Mars pValue;
                 if (pRecord.GetValue(nRow, nCol, out pValue))
                 {
                     AddValue(result, new Mars(pValue));
@@ -322,7 +322,7 @@ namespace MyNet
 			    return 0;
 		    }
 
-		    Mars pResult = new Mars();
+		    Mars pResult;
 		    if( !pRecord.GetValue( (uint)row, (uint)col, out pResult ) )
 		    {
 			    return 0;
@@ -338,7 +338,7 @@ namespace MyNet
 			    return 0.0f;
 		    }
  
-		    Mars pResult = new Mars();
+		    Mars pResult;
 		    if( !pRecord.GetValue( (uint)row, (uint)col, out pResult ) )
 		    {
 			    return 0.0f;
@@ -354,7 +354,7 @@ namespace MyNet
 			    return 0;
 		    }
 
-		    Mars pResult = new Mars();
+		    Mars pResult;
 		    if( !pRecord.GetValue( (uint)row, (uint)col, out pResult ) )
 		    {
 			    return 0.0;
@@ -370,7 +370,7 @@ namespace MyNet
 			    return new byte[0];
 		    }
 
-		    Mars pResult = new Mars();
+		    Mars pResult;
 		    if( !pRecord.GetValue( (uint)row, (uint)col, out pResult ) )
 		    {
 			    return new byte[0];
@@ -388,7 +388,7 @@ namespace MyNet
 			    return "";
 		    }
 
-		    Mars pResult = new Mars();
+		    Mars pResult;
 		    if( !pRecord.GetValue( (uint)row, (uint)col, out pResult ) )
 		    {
 			    return "";
